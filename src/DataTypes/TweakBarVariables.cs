@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using VVVV.Utils.VColor;
 using VVVV.Utils.VMath;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 
 namespace VVVV.DataTypes
 {
@@ -20,6 +22,19 @@ namespace VVVV.DataTypes
 
         
         unsafe UnmanagedClass* unmanagedClass;
+
+        unsafe public TweakBarVariables()
+        {
+            unmanagedClass = (UnmanagedClass*)NativeMemory.AllocZeroed((nuint)sizeof(UnmanagedClass));
+            FDictDict.Add("Toggle", FDictToggle);
+            FDictDict.Add("Integer", FDictInteger);
+            FDictDict.Add("Double", FDictDouble);
+            FDictDict.Add("String", FDictString);
+            FDictDict.Add("Color", FDictColor);
+            FDictDict.Add("Direction", FDictDirection);
+            FDictDict.Add("Quaternion", FDictQuaternion);
+            FDictDict.Add("Separator", FDictSeparator);
+        }
         
         public void AddVariable(string type, string name, int index)
         {
@@ -202,6 +217,42 @@ namespace VVVV.DataTypes
             }
             else
                 return "";
+        }
+
+        unsafe public RGBAColor GetColor(string name)
+        {
+            int index = GetIndex(name);
+            if (index != -1)
+            {
+                float* color = unmanagedClass->Color + index * 4;
+                return new RGBAColor(color[0], color[1], color[2], color[3]);
+            }
+            else
+                return new RGBAColor();
+        }
+
+        unsafe public Vector3D GetDirection(string name)
+        {
+            int index = GetIndex(name);
+            if (index != -1)
+            {
+                double* direction = unmanagedClass->Direction + index * 3;
+                return new Vector3D(direction[0], direction[1], direction[2]);
+            }
+            else
+                return new Vector3D();
+        }
+
+        unsafe public Vector4D GetQuaternion(string name)
+        {
+            int index = GetIndex(name);
+            if (index != -1)
+            {
+                double* quaternion = unmanagedClass->Quaternion + index * 4;
+                return new Vector4D(quaternion[0], quaternion[1], quaternion[2], quaternion[3]);
+            }
+            else
+                return new Vector4D();
         }
 
         unsafe public Dictionary<string, int> GetDictionary(string type)

@@ -67,5 +67,29 @@ namespace VVVV.Nodes
 
 		#endregion fields & pins
 
+		public void Evaluate(int SpreadMax)
+		{
+			FVariables = FVariablesInput[0];
+			if (FVariables == null)
+			{
+				return;
+			}
+			Read(FToggleName, FToggleOutput, FVariables.GetToggle);
+			Read(FIntegerName, FIntegerOutput, FVariables.GetInteger);
+			Read(FDoubleName, FDoubleOutput, FVariables.GetDouble);
+			Read(FStringName, FStringOutput, FVariables.GetString);
+			Read(FColorName, FColorOutput, FVariables.GetColor);
+			Read(FDirectionName, FDirectionOutput, FVariables.GetDirection);
+			Read(FQuaternionName, FQuaternionOutput, FVariables.GetQuaternion);
+		}
+
+		static void Read<T>(ISpread<string> names, ISpread<T> output, Func<string, T> get)
+		{
+			output.SliceCount = names.SliceCount;
+			for (int i = 0; i < names.SliceCount; i++)
+			{
+				output[i] = get(names[i]);
+			}
+		}
 	}
 }

@@ -45,6 +45,34 @@ namespace AntTweakBar
 		TW_KEY_F15 = 296
 	}
 
+	internal enum ETwType
+	{
+		TW_TYPE_BOOLCPP = 1,
+		TW_TYPE_INT32 = 10,
+		TW_TYPE_DOUBLE = 13,
+		TW_TYPE_COLOR4F = 16,
+		TW_TYPE_QUAT4D = 20,
+		TW_TYPE_DIR3D = 22,
+		TW_TYPE_CSSTRING_64 = 0x30000000 + 64	// TW_TYPE_CSSTRING(64)
+	}
+
+	internal enum ETwParamValueType
+	{
+		TW_PARAM_INT32 = 0,
+		TW_PARAM_CSTRING = 3
+	}
+
+	internal enum ETwMouseAction
+	{
+		TW_MOUSE_RELEASED = 0,
+		TW_MOUSE_PRESSED = 1
+	}
+
+	internal enum ETwMouseButtonID
+	{
+		TW_MOUSE_LEFT = 1
+	}
+
 	internal static unsafe class NativeMethods
 	{
 		private const string DllName = "AntTweakBar.dll";
@@ -75,5 +103,20 @@ namespace AntTweakBar
 
 		[DllImport(DllName)]
 		public static extern int TwKeyPressed(int key, int modifiers);
+
+		[DllImport(DllName)]
+		public static extern int TwAddVarRW(TwBar* bar, string name, ETwType type, void* var, string def);
+
+		[DllImport(DllName)]
+		public static extern int TwAddSeparator(TwBar* bar, string name, string def);
+
+		[DllImport(DllName)]
+		public static extern int TwSetParam(TwBar* bar, string varName, string paramName, ETwParamValueType paramValueType, uint inValueCount, void* inValues);
+
+		[DllImport(DllName)]
+		public static extern int TwMouseMotion(int mouseX, int mouseY);
+
+		[DllImport(DllName)]
+		public static extern int TwMouseButton(ETwMouseAction action, ETwMouseButtonID button);
 	}
 }

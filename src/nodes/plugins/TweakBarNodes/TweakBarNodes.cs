@@ -7,14 +7,11 @@ using System.Runtime.InteropServices;
 
 using VVVV.Core.Logging;
 using VVVV.DataTypes;
-using VVVV.DataTypes.Sound;
 using VVVV.PluginInterfaces.V1;
 using VVVV.PluginInterfaces.V2;
 using VVVV.PluginInterfaces.V2.EX9;
-using VVVV.Utils.IO;
 using VVVV.Utils.VColor;
 using VVVV.Utils.VMath;
-using VVVV.Utils.VSort;
 
 using SlimDX;
 using SlimDX.Direct3D9;
@@ -133,6 +130,16 @@ namespace VVVV.Nodes
 		
 		bool isSizeChanged;
 		public static StateBlock GBlock;
+		
+		static readonly AntTweakBar.ETwType[] GTwTypes = {
+			AntTweakBar.ETwType.TW_TYPE_BOOLCPP,
+			AntTweakBar.ETwType.TW_TYPE_INT32,
+			AntTweakBar.ETwType.TW_TYPE_DOUBLE,
+			AntTweakBar.ETwType.TW_TYPE_CSSTRING_64,
+			AntTweakBar.ETwType.TW_TYPE_COLOR4F,
+			AntTweakBar.ETwType.TW_TYPE_DIR3D,
+			AntTweakBar.ETwType.TW_TYPE_QUAT4D
+		};
 		#endregion fields & pins
 		
 		[ImportingConstructor()]
@@ -180,6 +187,86 @@ namespace VVVV.Nodes
 		void Destroy() {
 		}
 		
+		public void Evaluate(int SpreadMax)
+		{
+			if (isConnected)
+			{
+				if (FMouseXY.IsChanged)
+				{
+					AntTweakBar.NativeMethods.TwMouseMotion((int)((FMouseXY[0] + 1) / 2 * FWindowSize[0]), (int)((1 - FMouseXY[1]) / 2 * FWindowSize[1]));
+				}
+				if (FMouseButton.IsChanged)
+				{
+					AntTweakBar.NativeMethods.TwMouseButton(FMouseButton[0] ? AntTweakBar.ETwMouseAction.TW_MOUSE_PRESSED : AntTweakBar.ETwMouseAction.TW_MOUSE_RELEASED, AntTweakBar.ETwMouseButtonID.TW_MOUSE_LEFT);
+				}
+				if (FKeyCode.IsChanged)
+				{
+					int modifiers = 0;
+					for (int i = 0; i < FKeyCode.SliceCount; i++)
+					{
+						switch (FKeyCode[i])
+						{
+							case 0x10:	//VK_SHIFT, TW_KMOD_SHIFT for the next key
+								modifiers |= 0x0003;
+								break;
+							case 0x11:	//VK_CONTROL, TW_KMOD_CTRL
+								modifiers |= 0x00c0;
+								break;
+							case 0x12:	//VK_MENU, TW_KMOD_ALT
+								modifiers |= 0x0100;
+								break;
+							default:
+								CreateKeyEvent(FKeyCode[i], modifiers);
+								modifiers = 0;
+								break;
+						}
+					}
+				}
+			}
+			
+			if (!isCreated)
+			{
+				return;
+			}
+			if (FWindowSize.IsChanged && FWindowSize[0] > 0 && FWindowSize[1] > 0)
+			{
+				AntTweakBar.NativeMethods.TwWindowSize(FWindowSize[0], FWindowSize[1]);
+				isSizeChanged = true;
+			}
+			if (FTitle.IsChanged)
+			{
+				SetTitle(FTitle[0]);
+			}
+			if (FColor.IsChanged)
+			{
+				SetColor(FColor[0]);
+			}
+			if (FText.IsChanged)
+			{
+				SetText(FText[0]);
+			}
+			if (FEnabled.IsChanged && isConnected)
+			{
+				SetVisible(FEnabled[0] ? 1 : 0);
+			}
+			if (FAdd[0])
+			{
+				for (int i = 0; i < FAddName.SliceCount; i++)
+				{
+					AddVariable(FType[i], FAddName[i], FAddParameters[i]);
+				}
+				UpdateAllNameList(0);
+			}
+			if (FRemove[0])
+			{
+				for (int i = 0; i < FRemoveName.SliceCount; i++)
+				{
+					RemoveVariable(FRemoveName[i]);
+				}
+				UpdateAllNameList(0);
+			}
+		}
+		
 		public override DeviceData CreateDeviceData(Device device)
 		{
 			unsafe
@@ -209,6 +296,7 @@ namespace VVVV.Nodes
 			}
 			SetTitle(FTitle[0]);
 			SetColor(FColor[0]);
+			SetText(FText[0]);
 			if (FEnabled[0])
 			{
 				SetVisible(1);
@@ -286,6 +374,36 @@ namespace VVVV.Nodes
 			GCreatedBarCount++;
 			
 			SetVisible(0);
+		}
+		
+		unsafe void SetParam(string varName, string paramName, string value)
+		{
+			IntPtr value_ptr = Marshal.StringToHGlobalAnsi(value);
+			AntTweakBar.NativeMethods.TwSetParam(bar, varName, paramName, AntTweakBar.ETwParamValueType.TW_PARAM_CSTRING, 1, value_ptr.ToPointer());
+			Marshal.FreeHGlobal(value_ptr);
+		}
+		
+		void SetTitle(string title)
+		{
+			SetParam(null, "label", title);
+		}
+		
+		void SetText(TextEnum text)
+		{
+			SetParam(null, "text", text.ToString());
+		}
+		
+		unsafe void SetColor(RGBAColor color)
+		{
+			int* rgb = stackalloc int[] { (int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255) };
+			int alpha = (int)(color.A * 255);
+			AntTweakBar.NativeMethods.TwSetParam(bar, null, "color", AntTweakBar.ETwParamValueType.TW_PARAM_INT32, 3, rgb);
+			AntTweakBar.NativeMethods.TwSetParam(bar, null, "alpha", AntTweakBar.ETwParamValueType.TW_PARAM_INT32, 1, &alpha);
+		}
+		
+		unsafe void SetVisible(int visible)
+		{
+			AntTweakBar.NativeMethods.TwSetParam(bar, null, "visible", AntTweakBar.ETwParamValueType.TW_PARAM_INT32, 1, &visible);
 		}
 		
 		void CreateKeyEvent(int keyCodeWin32, int modifiers)
@@ -541,6 +659,43 @@ namespace VVVV.Nodes
 			}
 		}
 		
+		
+		unsafe private void AddVariable(TypeEnum type, string name, string parameters)
+		{
+			if (FVariables.FindVariable(name)) {
+				FMessage[0] = name + " already exists";
+				return;
+			}
+			if (name == "" && type != TypeEnum.Separator) {
+				FMessage[0] = "Add " + type + " failed: empty name";
+				return;
+			}
+			
+			int index = FVariables.GetEmptyIndex(type.ToString());
+			if (index == -1) {
+				FMessage[0] = "Add " + name + " failed: " + type + " is full";
+				return;
+			}
+			string id = name == "" ? null : type.ToString() + index.ToString();
+			int result;
+			if (type == TypeEnum.Separator)
+			{
+				result = AntTweakBar.NativeMethods.TwAddSeparator(bar, id, parameters);
+			} else {
+				result = AntTweakBar.NativeMethods.TwAddVarRW(bar, id, GTwTypes[(int)type], FVariables.GetPointer(type.ToString(), index), parameters);
+			}
+			if (result == 0)
+			{
+				FMessage[0] = new string(AntTweakBar.NativeMethods.TwGetLastError());
+			} else {
+				FMessage[0] = "Add " + (name == "" ? type.ToString() : name) + " successed";
+				if (id != null)
+				{
+					FVariables.AddVariable(type.ToString(), name, index);
+					SetParam(id, "label", name);
+				}
+			}
+		}
 		
 		unsafe private void RemoveVariable(string name)
 		{
