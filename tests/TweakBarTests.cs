@@ -75,6 +75,13 @@ namespace TweakBarNodes.Tests
         }
 
         [Fact]
+        public void DeletingANodeWhoseBarWasNeverCreatedLeavesTheOtherBar()
+        {
+            new NodeHost(typeof(TweakBarNode)).Delete();
+            Assert.Equal("Add speed successed", Bang("Add", "speed"));
+        }
+
+        [Fact]
         public void RemoveTakesVariablesOff()
         {
             Bang("Add", "speed|angle");

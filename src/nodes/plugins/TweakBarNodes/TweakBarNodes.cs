@@ -168,6 +168,10 @@ namespace VVVV.Nodes
 		unsafe void dispose() {
 			UpdateAllNameList(-1);
 			FVariables.ClearAllDictionary();
+			if (!isCreated)
+			{
+				return;
+			}
 			
 			AntTweakBar.NativeMethods.TwDeleteBar(bar);
 			GCreatedBarCount--;
