@@ -1,4 +1,4 @@
-// The start: does vvvv's part for a patch of one TweakBar node linked to one GetVariable node,
+// The example host: does vvvv's part for a patch of one TweakBar node linked to one GetVariable node,
 // its layer on a renderer, driven by the patch file named on the command line or standard input.
 using System;
 using System.IO;
