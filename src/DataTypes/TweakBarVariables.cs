@@ -115,8 +115,8 @@ namespace VVVV.DataTypes
 
             if (type == "Toggle")
             {
-                unmanagedClass->Togle[index] = false;
-                answer = unmanagedClass->Togle + index;      
+                unmanagedClass->Toggle[index] = false;
+                answer = unmanagedClass->Toggle + index;      
             }
             else if (type == "Integer")
             {
@@ -181,7 +181,7 @@ namespace VVVV.DataTypes
             int index = GetIndex(name);
             if (index != -1)
             {
-                return unmanagedClass->Togle[index];
+                return unmanagedClass->Toggle[index];
             }
             else
                 return false;
