@@ -279,7 +279,7 @@ namespace VVVV.DataTypes
         #region Dispose
 
         ~TweakBarVariables() { Dispose(false); }
-        unsafe void ReleaseUnmanaged() { Module1.delete(unmanagedClass); }
+        unsafe void ReleaseUnmanaged() { NativeMemory.Free(unmanagedClass); }
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
@@ -290,7 +290,7 @@ namespace VVVV.DataTypes
                 FinalizeUnmanaged();
             }
         }
-        unsafe void FinalizeUnmanaged() { Module1.delete(unmanagedClass); }
+        unsafe void FinalizeUnmanaged() { NativeMemory.Free(unmanagedClass); }
 
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         

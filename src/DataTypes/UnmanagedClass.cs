@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 namespace VVVV.DataTypes
 {
     // The one block of unmanaged memory whose slots AntTweakBar reads and writes: 20 a type, strings of 64 bytes.
@@ -12,13 +10,5 @@ namespace VVVV.DataTypes
         public fixed float Color[20 * 4];
         public fixed double Direction[20 * 3];
         public fixed double Quaternion[20 * 4];
-    }
-
-    static unsafe class Module1
-    {
-        public static void delete(UnmanagedClass* unmanagedClass)
-        {
-            NativeMemory.Free(unmanagedClass);
-        }
     }
 }
