@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using VVVV.Utils.VColor;
 using VVVV.Utils.VMath;
-using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
 namespace VVVV.DataTypes
@@ -281,7 +280,6 @@ namespace VVVV.DataTypes
         ~TweakBarVariables() { Dispose(false); }
         unsafe void ReleaseUnmanaged() { NativeMemory.Free(unmanagedClass); }
 
-        [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {
             if (disposing) {

@@ -2,7 +2,6 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
 using VVVV.Core.Logging;
@@ -154,7 +153,6 @@ namespace VVVV.Nodes
 			GC.SuppressFinalize(this);
 		}
 		
-		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
 			if (disposing)
