@@ -347,16 +347,9 @@ namespace VVVV.Nodes
 		{
 			if (GCreatedBarCount == 0)
 			{
-				string errmsg;
-				int result;
-
-				IntPtr CD = device.ComPointer;
-				result = AntTweakBar.NativeMethods.TwInit(AntTweakBar.ETwGraphAPI.TW_DIRECT3D9, CD.ToPointer());
-
-				if (result == 0)
+				if (AntTweakBar.NativeMethods.TwInit(AntTweakBar.ETwGraphAPI.TW_DIRECT3D9, device.ComPointer.ToPointer()) == 0)
 				{
-					errmsg = new string(AntTweakBar.NativeMethods.TwGetLastError());
-					FMessage[0] = "AntTweakBar Init failed: " +errmsg;
+					FMessage[0] = "AntTweakBar Init failed: " + new string(AntTweakBar.NativeMethods.TwGetLastError());
 					return;
 				}
 				FMessage[0] = "AntTweakBar Init successed";
@@ -364,12 +357,9 @@ namespace VVVV.Nodes
 				AntTweakBar.NativeMethods.TwWindowSize(400, 300);
 			}
 			
-			IntPtr id = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi("TweakBar" + FHost.GetID().ToString());
-			sbyte* id_ptr = (sbyte*) id.ToPointer();
-			bar = AntTweakBar.NativeMethods.TwNewBar(id_ptr);
-			
-			IntPtr id_prt = new IntPtr((void *)id_ptr);
-			Marshal.FreeHGlobal(id_prt);
+			IntPtr id = Marshal.StringToHGlobalAnsi("TweakBar" + FHost.GetID().ToString());
+			bar = AntTweakBar.NativeMethods.TwNewBar((sbyte*) id.ToPointer());
+			Marshal.FreeHGlobal(id);
 			
 
 			isCreated = true;
@@ -712,9 +702,8 @@ namespace VVVV.Nodes
 				FMessage[0] = "get " + name + " failed";
 				return;
 			}
-			IntPtr id = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(FVariables.GetType(name) + index.ToString() );
-			sbyte* id_ptr = (sbyte*) id.ToPointer();
-			if (AntTweakBar.NativeMethods.TwRemoveVar(bar, id_ptr) == 0)
+			IntPtr id = Marshal.StringToHGlobalAnsi(FVariables.GetType(name) + index.ToString() );
+			if (AntTweakBar.NativeMethods.TwRemoveVar(bar, (sbyte*) id.ToPointer()) == 0)
 			{
 				FMessage[0] = new string(AntTweakBar.NativeMethods.TwGetLastError());
 			} else {
@@ -722,8 +711,7 @@ namespace VVVV.Nodes
 				FVariables.RemoveVariable(name);
 			}
 			
-			IntPtr ptr = new IntPtr((void *)id_ptr);
-			Marshal.FreeHGlobal(ptr);
+			Marshal.FreeHGlobal(id);
 		}
 		
 		
@@ -756,7 +744,6 @@ namespace VVVV.Nodes
 			
 			Dictionary<string, int> Dic = FVariables.GetDictionary(type);
 			
-			counter = 0;
 			output.SliceCount = Dic.Count;
 			foreach(string key in Dic.Keys) {
 				output[counter] = key;
