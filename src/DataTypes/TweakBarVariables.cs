@@ -60,18 +60,18 @@ namespace VVVV.DataTypes
 
         public bool FindVariable(string name)
         {
-            bool index = false;
+            bool found = false;
             foreach (Dictionary<string, int> i in FDictDict.Values)
             {
                 if (i.ContainsKey(name))
                 {
-                    index = true;
+                    found = true;
                     break;
                 }
 
             }
 
-            return index;
+            return found;
         }
 
         public int GetIndex(string name)    {
